@@ -57,7 +57,7 @@ namespace SDRecovery
                     {
                         try
                         {
-                            var split = line.Split(new[] {'='});
+                            var split = line.Split(new[] {'='}, 2);
                             Add(split[0], split[1]);
                         }
                         catch
